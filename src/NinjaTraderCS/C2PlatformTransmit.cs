@@ -163,6 +163,7 @@ namespace NinjaTrader.Custom.AddOns
 					msPTVersion = PlatformTransmitCom.PlatformTransmitComManager.getVersionFromAssemblyFullName(typeof(PlatformTransmitCom.PlatformTransmitComManager).Assembly.FullName);
 					PlatformTransmitCom.PlatformTransmitComManager lpCommonFormConfigurations = new PlatformTransmitCom.PlatformTransmitComManager(PlatformTransmitNT8.PlatformTransmitManager.mnSource, true);
 					lpCommonFormConfigurations.getLiteComDataFromIniFile();
+					mbDoNotShowDialogInitialization = lpCommonFormConfigurations.mbDoNotShowDialogInitialization;
 					if (!lpCommonFormConfigurations.mbDoNotShowDialogInitialization || lpCommonFormConfigurations.msC2APIKey.Length == 0)
 					{
 						PlatformTransmitNT8.PlatformTransmitForm lpForm = new PlatformTransmitNT8.PlatformTransmitForm();

@@ -452,6 +452,7 @@ namespace PlatformTransmitNT8
         }
 
         public static void showException(Exception ex) {
+            NinjaTrader.NinjaScript.NinjaScript.Log(ex.Message, LogLevel.Error);
         }
     }
 }
