@@ -43,7 +43,7 @@ namespace C2Server
                     return "-1\nAnother PlatformTransmit works with this C2 API key";
                 mpSessions[sKey] = sSession;
                 Console.WriteLine("INITIALIZE " + sKey + " session " + sSession + " platform " + p["platform"]);
-                return "1\nC2 session started" + (bActive && sActiveSession != sSession ? "; the other PlatformTransmit of this key was stopped" : "");
+                return "1\nC2 session started";
             }
             if (!bActive) return "0\nNo C2 session is open for this C2 API key";
             if (sActiveSession != sSession) return "-1\nAnother PlatformTransmit took over this C2 API key";

@@ -7,7 +7,7 @@ namespace NinjaTrader.Cbi
     public enum ConnectionStatus { Connected, Disconnected }
     public enum OrderState { Filled, PartFilled }
     public enum OrderAction { Buy, BuyToCover, Sell, SellShort }
-    public enum OrderType { Market, Limit }
+    public enum OrderType { Market }
     public enum MarketPosition { Flat, Long, Short }
     public enum InstrumentType { Future, Forex }
     public enum LogLevel { Information, Error }
