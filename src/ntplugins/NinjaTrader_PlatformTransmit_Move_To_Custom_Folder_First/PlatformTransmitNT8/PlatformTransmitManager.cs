@@ -142,12 +142,13 @@ namespace PlatformTransmitNT8
             }
             mbSendingOrderData = true;
 
-            manageExecutions();
+            try { manageExecutions(); }
+            catch (Exception) { mbSendingOrderData = false; throw; }
 
             if (checkIfPlannedStopIsNeeded(true)) return;
 
             mbSendingOrderData = false;
-            mTimerUpdateExecutionData.Change(Timeout.Infinite, Timeout.Infinite);
+            lock (mpUpdatedExecutionsData) if (mpUpdatedExecutionsData.Count == 0) mTimerUpdateExecutionData.Change(Timeout.Infinite, Timeout.Infinite);
             if (mbForceInterruptedSendPositionData)
             {
                 mbForceInterruptedSendPositionData = false;
@@ -165,7 +166,8 @@ namespace PlatformTransmitNT8
             }
             mbSendingPositionData = true;
 
-            manageAndSendPositions();
+            try { manageAndSendPositions(); }
+            catch (Exception) { mbSendingPositionData = false; throw; }
 
             if (checkIfPlannedStopIsNeeded(true)) return;
 
@@ -184,7 +186,7 @@ namespace PlatformTransmitNT8
                 if (e.Execution == null || e.Execution.Order == null) return;
                 // OrderState.Filled == Full fill, OrderState.PartFilled == Partial fill
                 if (e.Execution.Order.OrderState != OrderState.Filled) return;
-                if (mpUpdatedOrdersIds.Contains(e.Execution.Order.OrderId)) return;
+                lock (mpUpdatedExecutionsData) { if (mpUpdatedOrdersIds.Contains(e.Execution.Order.OrderId)) return; }
 
                 PlatformTransmitExecutionData pData = new PlatformTransmitExecutionData();
                 pData.mC2OrderData = new COM_Order();
@@ -203,9 +205,12 @@ namespace PlatformTransmitNT8
                 pData.mC2OrderData.mnQuantity = e.Execution.Order.Quantity;
                 pData.mC2OrderData.mnTime = e.Time;
 
-                mbOnExecutionUpdate = true;
-                mpUpdatedExecutionsData.Add(pData);
-                mbOnExecutionUpdate = false;
+                lock (mpUpdatedExecutionsData)
+                {
+                    mbOnExecutionUpdate = true;
+                    mpUpdatedExecutionsData.Add(pData);
+                    mbOnExecutionUpdate = false;
+                }
                 mTimerUpdateExecutionData.Change(mnTimerUpdateExecutionDataCallbackMilliSeconds, mnTimerUpdateExecutionDataCallbackMilliSeconds);
 
             } catch (SystemException ex) { showException(ex); }
@@ -215,16 +220,18 @@ namespace PlatformTransmitNT8
 
         private void manageExecutions()
         {
-            for (int i = 0; i < mpUpdatedExecutionsData.Count; i++)
+            PlatformTransmitExecutionData[] pUpdatedExecutionsData;
+            lock (mpUpdatedExecutionsData) pUpdatedExecutionsData = mpUpdatedExecutionsData.ToArray();
+            for (int i = 0; i < pUpdatedExecutionsData.Length; i++)
             {
-                PlatformTransmitExecutionData pData = mpUpdatedExecutionsData[i];
+                PlatformTransmitExecutionData pData = pUpdatedExecutionsData[i];
                 if (!mpUpdatedOrdersIds.Contains(pData.mC2OrderData.msOrderId))
                 {
-                    mpUpdatedOrdersIds.Add(pData.mC2OrderData.msOrderId);
+                    lock (mpUpdatedExecutionsData) mpUpdatedOrdersIds.Add(pData.mC2OrderData.msOrderId);
                     manageAndSendOrder(pData);
                 }
             }
-            if (!mbOnExecutionUpdate) mpUpdatedExecutionsData.Clear();
+            lock (mpUpdatedExecutionsData) if (!mbOnExecutionUpdate) mpUpdatedExecutionsData.RemoveRange(0, pUpdatedExecutionsData.Length);
         }
 
         private void manageAndSendOrder(PlatformTransmitExecutionData ntExecutionData)
