@@ -186,7 +186,7 @@ namespace PlatformTransmitNT8
                 if (e.Execution == null || e.Execution.Order == null) return;
                 // OrderState.Filled == Full fill, OrderState.PartFilled == Partial fill
                 if (e.Execution.Order.OrderState != OrderState.Filled) return;
-                lock (mpUpdatedExecutionsData) { if (mpUpdatedOrdersIds.Contains(e.Execution.Order.OrderId)) return; }
+                lock (mpUpdatedExecutionsData) if (mpUpdatedOrdersIds.Contains(e.Execution.Order.OrderId)) return;
 
                 PlatformTransmitExecutionData pData = new PlatformTransmitExecutionData();
                 pData.mC2OrderData = new COM_Order();
