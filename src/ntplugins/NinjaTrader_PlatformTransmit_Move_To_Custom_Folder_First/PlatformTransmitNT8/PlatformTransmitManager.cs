@@ -240,7 +240,7 @@ namespace PlatformTransmitNT8
             int nQuantityToExit = 0;
             int nSendDataResult = 1;
             int nModResult = 0;
-            string sessage = "";
+            string sMessage = "";
 
             if (ntExecutionData.mbIsEntry && (!ntExecutionData.mbIsExit))
             {
@@ -261,8 +261,8 @@ namespace PlatformTransmitNT8
                 COM_Order com_OrderToExit = ntExecutionData.mC2OrderData.Clone();
                 if ((com_OrderToExit.meInstrumentType == (int)COM_InstrumentType.FOREX) && (nQuantityToExit < mnLotSize))
                 {
-                    sessage = mpComManager.logToPT(com_OrderToExit, LogType.LOG_INVALID_QUANTITY);
-                    NinjaTrader.NinjaScript.NinjaScript.Log(sessage, LogLevel.Information);
+                    sMessage = mpComManager.logToPT(com_OrderToExit, LogType.LOG_INVALID_QUANTITY);
+                    NinjaTrader.NinjaScript.NinjaScript.Log(sMessage, LogLevel.Information);
                 }
                 else
                 {
@@ -276,19 +276,19 @@ namespace PlatformTransmitNT8
                     if (com_OrderToExit.meInstrumentType == (int)COM_InstrumentType.FOREX)
                         Math.DivRem(nQuantityToExit, mnLotSize, out nModResult);
                     if (nModResult != 0)
-                        sessage = mpComManager.logToPT(com_OrderToExit, LogType.LOG_ORDER_INVALID);
+                        sMessage = mpComManager.logToPT(com_OrderToExit, LogType.LOG_ORDER_INVALID);
                     else
-                        sessage = mpComManager.logToPT(com_OrderToExit, LogType.LOG_ORDER_SENT);
-                    NinjaTrader.NinjaScript.NinjaScript.Log(sessage, LogLevel.Information);
+                        sMessage = mpComManager.logToPT(com_OrderToExit, LogType.LOG_ORDER_SENT);
+                    NinjaTrader.NinjaScript.NinjaScript.Log(sMessage, LogLevel.Information);
 
                     nSendDataResult = mpComManager.SendOrderData_NT8(com_OrderToExit);
-                    sessage = mpComManager.logToPT(null, LogType.LOG_PT_MESSAGES);
-                    while (!string.IsNullOrEmpty(sessage))//loop part of the output
+                    sMessage = mpComManager.logToPT(null, LogType.LOG_PT_MESSAGES);
+                    while (!string.IsNullOrEmpty(sMessage))//loop part of the output
                     {
-                        int index = sessage.IndexOf("||");
+                        int index = sMessage.IndexOf("||");
                         if (index <= 0) break;
-                        NinjaTrader.NinjaScript.NinjaScript.Log(sessage.Substring(0, index), LogLevel.Information);
-                        sessage = sessage.Substring(index + 2);
+                        NinjaTrader.NinjaScript.NinjaScript.Log(sMessage.Substring(0, index), LogLevel.Information);
+                        sMessage = sMessage.Substring(index + 2);
                     }
                     if (nSendDataResult == (int)ResultType.SOME_ERROR)
                     {
@@ -303,8 +303,8 @@ namespace PlatformTransmitNT8
                 COM_Order com_OrderToEnter = ntExecutionData.mC2OrderData.Clone();
                 if ((com_OrderToEnter.meInstrumentType == (int)COM_InstrumentType.FOREX) && (nQuantityToEnter < mnLotSize))
                 {
-                    sessage = mpComManager.logToPT(com_OrderToEnter, LogType.LOG_INVALID_QUANTITY);
-                    NinjaTrader.NinjaScript.NinjaScript.Log(sessage, LogLevel.Information);
+                    sMessage = mpComManager.logToPT(com_OrderToEnter, LogType.LOG_INVALID_QUANTITY);
+                    NinjaTrader.NinjaScript.NinjaScript.Log(sMessage, LogLevel.Information);
                     return;
                 }
                 com_OrderToEnter.mnQuantity = nQuantityToEnter;
@@ -317,19 +317,19 @@ namespace PlatformTransmitNT8
                 if (com_OrderToEnter.meInstrumentType == (int)COM_InstrumentType.FOREX)
                     Math.DivRem(nQuantityToEnter, mnLotSize, out nModResult);
                 if (nModResult != 0)
-                    sessage = mpComManager.logToPT(com_OrderToEnter, LogType.LOG_ORDER_INVALID);
+                    sMessage = mpComManager.logToPT(com_OrderToEnter, LogType.LOG_ORDER_INVALID);
                 else
-                    sessage = mpComManager.logToPT(com_OrderToEnter, LogType.LOG_ORDER_SENT);
-                NinjaTrader.NinjaScript.NinjaScript.Log(sessage, LogLevel.Information);
+                    sMessage = mpComManager.logToPT(com_OrderToEnter, LogType.LOG_ORDER_SENT);
+                NinjaTrader.NinjaScript.NinjaScript.Log(sMessage, LogLevel.Information);
 
                 nSendDataResult = mpComManager.SendOrderData_NT8(com_OrderToEnter);
-                sessage = mpComManager.logToPT(null, LogType.LOG_PT_MESSAGES);
-                while (!string.IsNullOrEmpty(sessage))//loop part of the output
+                sMessage = mpComManager.logToPT(null, LogType.LOG_PT_MESSAGES);
+                while (!string.IsNullOrEmpty(sMessage))//loop part of the output
                 {
-                    int index = sessage.IndexOf("||");
+                    int index = sMessage.IndexOf("||");
                     if (index <= 0) break;
-                    NinjaTrader.NinjaScript.NinjaScript.Log(sessage.Substring(0, index), LogLevel.Information);
-                    sessage = sessage.Substring(index + 2);
+                    NinjaTrader.NinjaScript.NinjaScript.Log(sMessage.Substring(0, index), LogLevel.Information);
+                    sMessage = sMessage.Substring(index + 2);
                 }
                 if (nSendDataResult == (int)ResultType.SOME_ERROR)
                 {
@@ -364,13 +364,13 @@ namespace PlatformTransmitNT8
             int nSendDataResult = mpComManager.SendPositionData_NT8(listOfAccountsInC2, positionsList);
             if (nSendDataResult == (int)ResultType.ALREADY_STARTED)
             {
-                string sessage = mpComManager.logToPT(null, LogType.LOG_ALREADY_STARTED);
-                while (!string.IsNullOrEmpty(sessage))//loop part of the output
+                string sMessage = mpComManager.logToPT(null, LogType.LOG_ALREADY_STARTED);
+                while (!string.IsNullOrEmpty(sMessage))//loop part of the output
                 {
-                    int index = sessage.IndexOf("||");
+                    int index = sMessage.IndexOf("||");
                     if (index <= 0) break;
-                    NinjaTrader.NinjaScript.NinjaScript.Log(sessage.Substring(0, index), LogLevel.Information);
-                    sessage = sessage.Substring(index + 2);
+                    NinjaTrader.NinjaScript.NinjaScript.Log(sMessage.Substring(0, index), LogLevel.Information);
+                    sMessage = sMessage.Substring(index + 2);
                 }
             }
             if (nSendDataResult == (int)ResultType.SOME_ERROR)
@@ -383,7 +383,7 @@ namespace PlatformTransmitNT8
 
         internal void sendInitialization()
         {
-            string sessage= "";
+            string sMessage= "";
             const bool ASK_USING_PLATFORM_TRANSMIT = false;
             const bool WORK_WITH_CURRENT_PT = true;
             bool bAskModifyFlow = ASK_USING_PLATFORM_TRANSMIT;
@@ -411,25 +411,25 @@ namespace PlatformTransmitNT8
                 nSendInitResult = mpComManager.SendInitialize((int)InitializationType.INITIALIZE_STATE_AFTER_ASKING);
                 if (bDelayLogToPT)
                 {
-                    sessage = mpComManager.logToPT(null, LogType.LOG_INITIALIZATION_USING_PLATFORM_TRANSMIT);
-                    NinjaTrader.NinjaScript.NinjaScript.Log(sessage, LogLevel.Information);
+                    sMessage = mpComManager.logToPT(null, LogType.LOG_INITIALIZATION_USING_PLATFORM_TRANSMIT);
+                    NinjaTrader.NinjaScript.NinjaScript.Log(sMessage, LogLevel.Information);
                 }
             }
             else
             {
                 planToStopPlatform();
-                sessage = mpComManager.logToPT(null, LogType.LOG_INITIALIZATION_KO);
-                NinjaTrader.NinjaScript.NinjaScript.Log(sessage, LogLevel.Information);
+                sMessage = mpComManager.logToPT(null, LogType.LOG_INITIALIZATION_KO);
+                NinjaTrader.NinjaScript.NinjaScript.Log(sMessage, LogLevel.Information);
             }
-            sessage = mpComManager.logToPT(msPTVersion, LogType.LOG_PT_VERSION);
-            NinjaTrader.NinjaScript.NinjaScript.Log(sessage, LogLevel.Information);
+            sMessage = mpComManager.logToPT(msPTVersion, LogType.LOG_PT_VERSION);
+            NinjaTrader.NinjaScript.NinjaScript.Log(sMessage, LogLevel.Information);
         }
 
         internal void sendDeinitialization()
         {
             mpComManager.SendDeinitialize();
-            string sessage = mpComManager.logToPT(msPTVersion, LogType.LOG_DEINITIALIZED);
-            NinjaTrader.NinjaScript.NinjaScript.Log(sessage, LogLevel.Information);
+            string sMessage = mpComManager.logToPT(msPTVersion, LogType.LOG_DEINITIALIZED);
+            NinjaTrader.NinjaScript.NinjaScript.Log(sMessage, LogLevel.Information);
         }
 
         // ************************* AUXILIAR ***********************************
