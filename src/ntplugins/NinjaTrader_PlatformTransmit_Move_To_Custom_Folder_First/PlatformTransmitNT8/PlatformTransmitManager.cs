@@ -238,7 +238,7 @@ namespace PlatformTransmitNT8
         {
             int nQuantityToEnter = 0;
             int nQuantityToExit = 0;
-            int nSendDataResult = 1;
+            int nSendDataResult = (int)ResultType.OK;
             int nModResult = 0;
             string sMessage = "";
 
@@ -394,7 +394,7 @@ namespace PlatformTransmitNT8
             if (bAskModifyFlow)
             {
                 nSendInitResult = mpComManager.SendInitialize((int)InitializationType.INITIALIZE_STATE_BEFORE_ASKING);
-                if (nSendInitResult == -1)
+                if (nSendInitResult == (int)ResultType.ALREADY_STARTED)
                 {
                     string caption = "Platform Transmit";
                     string text = "For this C2 APIKey there is another Platform Transmit working from a different computer.";
