@@ -24,7 +24,7 @@ namespace NinjaTrader.Custom.AddOns
 		private System.Windows.Controls.Separator mpSeparator;
 		
 		private PlatformTransmitNT8.PlatformTransmitManager mpManager;
-		private bool											mpManagerStarted = false;
+		private bool											mbManagerStarted = false;
 		#endregion
 
 		#region OnStateChange()
@@ -43,7 +43,7 @@ namespace NinjaTrader.Custom.AddOns
 				endPlatformTransmit();
 				try
 				{
-					mpManagerStarted = false;
+					mbManagerStarted = false;
 				}
 				catch (SystemException e)
 				{
@@ -126,7 +126,7 @@ namespace NinjaTrader.Custom.AddOns
 		{
 			try
 			{
-				if (mpManagerStarted)
+				if (mbManagerStarted)
 				{
 					msPTVersion = PlatformTransmitCom.PlatformTransmitComManager.getVersionFromAssemblyFullName(typeof(PlatformTransmitCom.PlatformTransmitComManager).Assembly.FullName);
 					PlatformTransmitCom.PlatformTransmitComManager lpCommonFormConfigurations = new PlatformTransmitCom.PlatformTransmitComManager(PlatformTransmitNT8.PlatformTransmitManager.mnSource, true);
@@ -152,7 +152,7 @@ namespace NinjaTrader.Custom.AddOns
 						msC2APIKey = lpCommonFormConfigurations.msC2APIKey;
 					}
 					endPlatformTransmit();
-					mpManagerStarted = false;
+					mbManagerStarted = false;
 					((System.Windows.Controls.HeaderedItemsControl)mpC2MenuItem).Header = msPlatformTransmitNameOff;
 					((System.Windows.Controls.MenuItem)mpC2MenuItem).Icon = "";
 					mpC2MenuItem.Foreground = new System.Windows.Media.SolidColorBrush(mMenuColorForegroundOff);
@@ -185,7 +185,7 @@ namespace NinjaTrader.Custom.AddOns
 						msC2APIKey = lpCommonFormConfigurations.msC2APIKey;
 					}
 					startPlatformTransmit();
-					mpManagerStarted = true;
+					mbManagerStarted = true;
 					((System.Windows.Controls.HeaderedItemsControl)mpC2MenuItem).Header = msPlatformTransmitNameOn;
 					mpC2MenuItem.Foreground = new System.Windows.Media.SolidColorBrush(mMenuColorForegroundOn);
 					((System.Windows.Controls.MenuItem)mpC2MenuItem).Icon = NinjaTrader.Gui.Tools.Icons.DrawDot;
