@@ -153,8 +153,8 @@ namespace NinjaTrader.Custom.AddOns
 					}
 					endPlatformTransmit();
 					mbManagerStarted = false;
-					((System.Windows.Controls.HeaderedItemsControl)mpC2MenuItem).Header = msPlatformTransmitNameOff;
-					((System.Windows.Controls.MenuItem)mpC2MenuItem).Icon = "";
+					mpC2MenuItem.Header = msPlatformTransmitNameOff;
+					mpC2MenuItem.Icon = "";
 					mpC2MenuItem.Foreground = new System.Windows.Media.SolidColorBrush(mMenuColorForegroundOff);
 				}
 				
@@ -186,9 +186,9 @@ namespace NinjaTrader.Custom.AddOns
 					}
 					startPlatformTransmit();
 					mbManagerStarted = true;
-					((System.Windows.Controls.HeaderedItemsControl)mpC2MenuItem).Header = msPlatformTransmitNameOn;
+					mpC2MenuItem.Header = msPlatformTransmitNameOn;
 					mpC2MenuItem.Foreground = new System.Windows.Media.SolidColorBrush(mMenuColorForegroundOn);
-					((System.Windows.Controls.MenuItem)mpC2MenuItem).Icon = NinjaTrader.Gui.Tools.Icons.DrawDot;
+					mpC2MenuItem.Icon = NinjaTrader.Gui.Tools.Icons.DrawDot;
 					PlaySound(NinjaTrader.Core.Globals.InstallDir + "\\sounds\\Connected.wav");
 					mpManager.checkIfPlannedStopIsNeeded(false);
 				}
