@@ -129,7 +129,7 @@ public class PlatformTransmitManagerTests : IDisposable
         Assert.Contains(s, output());
     }
 
-    // ********************** Jobs *******************************
+    // ********************** Transmitting *******************************
 
     [Fact]
     public void start_savesTheKeyForTheDialogAndOpensASession()
