@@ -20,7 +20,7 @@ namespace NinjaTrader.Custom.AddOns
 		private System.Windows.Media.Color        mMenuColorForegroundOff = System.Windows.Media.Color.FromRgb(50, 50, 50);
 
         private NinjaTrader.Gui.Tools.NTMenuItem  mpC2MenuItem;
-		private NinjaTrader.Gui.Tools.NTMenuItem  mpToolsMenuItem;
+		private NinjaTrader.Gui.Tools.NTMenuItem  mpNewMenuItem;
 		private System.Windows.Controls.Separator mpSeparator;
 		
 		private PlatformTransmitNT8.PlatformTransmitManager mpManager;
@@ -67,8 +67,8 @@ namespace NinjaTrader.Custom.AddOns
 			PlatformTransmitNT8.PlatformTransmitManager.mDispacher = cc.Dispatcher;
 			
 			// Reference the "New" menu of the Control Center
-			mpToolsMenuItem = NinjaTrader.NinjaScript.Extensions.FindFirst(cc, "ControlCenterMenuItemNew") as NinjaTrader.Gui.Tools.NTMenuItem;
-			if (mpToolsMenuItem == null)
+			mpNewMenuItem = NinjaTrader.NinjaScript.Extensions.FindFirst(cc, "ControlCenterMenuItemNew") as NinjaTrader.Gui.Tools.NTMenuItem;
+			if (mpNewMenuItem == null)
 				return;
 			
 			// Separator in menu
@@ -83,8 +83,8 @@ namespace NinjaTrader.Custom.AddOns
 			mpC2MenuItem.Foreground = new System.Windows.Media.SolidColorBrush(mMenuColorForegroundOff);
 			
 			// Append the menu item at the end, preceded by the separator
-			mpToolsMenuItem.Items.Insert(mpToolsMenuItem.Items.Count, mpC2MenuItem);
-			mpToolsMenuItem.Items.Insert(mpToolsMenuItem.Items.Count - 1, mpSeparator);
+			mpNewMenuItem.Items.Insert(mpNewMenuItem.Items.Count, mpC2MenuItem);
+			mpNewMenuItem.Items.Insert(mpNewMenuItem.Items.Count - 1, mpSeparator);
 
 			mpC2MenuItem.Click += new System.Windows.RoutedEventHandler(menuItem_Click);
 			
@@ -102,15 +102,15 @@ namespace NinjaTrader.Custom.AddOns
 				return;
 
 			// Verify the exact tab menu it was added to
-			if (mpToolsMenuItem == null || !mpToolsMenuItem.Items.Contains(mpC2MenuItem))
+			if (mpNewMenuItem == null || !mpNewMenuItem.Items.Contains(mpC2MenuItem))
 				return;
 			
 			NinjaTrader.Cbi.Account.AccountStatusUpdate -= onAccountStatusUpdate;
 			
 			// Remove event handler and remove tab menu item that was added
 			mpC2MenuItem.Click -= menuItem_Click;
-			mpToolsMenuItem.Items.Remove(mpC2MenuItem);
-			mpToolsMenuItem.Items.Remove(mpSeparator);
+			mpNewMenuItem.Items.Remove(mpC2MenuItem);
+			mpNewMenuItem.Items.Remove(mpSeparator);
             mpC2MenuItem = null;
 			mpSeparator = null;
 		}
